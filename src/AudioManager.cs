@@ -30,14 +30,28 @@ namespace NordeNex
             }
         }
 
+        // The clip last played with preventOverlap, and when it ends (unscaled time)
+        AudioClip noOverlapClip;
+        float noOverlapEndTime;
+
         /// <summary>
-        /// A null settings object or clip is ignored silently.
+        /// A null settings object or clip is ignored silently. With preventOverlap the clip is
+        /// skipped while it still plays from the last such call.
         /// </summary>
-        public void PlayOneShot(AudioClipSettings clipSettings, bool isSfx)
+        public void PlayOneShot(AudioClipSettings clipSettings, bool isSfx = true, bool preventOverlap = false)
         {
             if (clipSettings == null)
             {
                 return;
+            }
+            if (preventOverlap && clipSettings.audioClip != null)
+            {
+                if (clipSettings.audioClip == noOverlapClip && Time.unscaledTime < noOverlapEndTime)
+                {
+                    return;
+                }
+                noOverlapClip = clipSettings.audioClip;
+                noOverlapEndTime = Time.unscaledTime + noOverlapClip.length;
             }
             PlayOneShot(clipSettings.audioClip, isSfx, clipSettings.volumeScale);
         }

@@ -40,6 +40,7 @@ namespace NordeNex {
          // If an enemy is about the same size as the player, then
          // change the enemy's scale by this much
          public float enemySimilarSizeChangeScaleFactor = 2f;
+         public float eatenShrinkTime = 0.2f;
 
         [Header("Rain")]
          public float sizeToReduceRaindropFrequency = 0.33f;

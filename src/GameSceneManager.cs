@@ -2,12 +2,8 @@ using Fungus;
 using UnityEngine;
 using System;
 using Rewired;
-using DG.Tweening;
-using Ludiq.PeekCore;
 using UnityEngine.UI;
 using UnityEngine.Audio;
-using UnityEngine.Rendering.PostProcessing;
-using Rewired.Integration.UnityUI.Example;
 
 namespace NordeNex
 {
@@ -345,12 +341,11 @@ namespace NordeNex
             sfxSliderIcon.position = VectorHelper.SetX(sfxSliderIcon.position, sfxX);
             
 
-            // Converts the linear 0..1 slider value to decibels. The clamp to 0.001 keeps Log away
-            // from zero, so the floor is about -60 dB (20 * log10(0.001)). Note that Mathf.Log is
-            // the natural log, so 0.5 gives about -13.9 dB rather than -6 dB.
-            float volumeDb = Mathf.Log(Mathf.Clamp(musicVolumeSliderValue, 0.001f, 1.0f)) * 20.0f;
+            // Converts the linear 0..1 slider value to decibels. The clamp to 0.001 keeps Log10 away
+            // from zero, so the floor is -60 dB (20 * log10(0.001)), and 0.5 gives about -6 dB.
+            float volumeDb = Mathf.Log10(Mathf.Clamp(musicVolumeSliderValue, 0.001f, 1.0f)) * 20.0f;
             masterAudioMixer.SetFloat(mixerMusicVolumeParameter, volumeDb);
-            float sfxVolumeDb = Mathf.Log(Mathf.Clamp(sfxVolumeSliderValue, 0.001f, 1.0f)) * 20.0f;
+            float sfxVolumeDb = Mathf.Log10(Mathf.Clamp(sfxVolumeSliderValue, 0.001f, 1.0f)) * 20.0f;
             masterAudioMixer.SetFloat(mixerSfxVolumeParameter, sfxVolumeDb);
         }
 
@@ -443,7 +438,7 @@ namespace NordeNex
                 // follow read the reset values.
                 StorageManager.ClearAll();
                 AntlerGrowthBehavior.RefreshAll();
-                LeaderboardManager.Instance.RefreshLeaderboard(refetchData: true, force: true);
+                LeaderboardManager.Instance.RefreshLeaderboard(fetchRankingsFromStorage: true, clearRecentResults: true);
                 RefreshOptionsFromStorage();
             }
             confirmDeleteDataCanvasGroup.Hide();

@@ -3,8 +3,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using Rewired;
-using DG.Tweening;
-using Ludiq.PeekCore;
 using System.Collections.Generic;
 
 namespace NordeNex

@@ -246,10 +246,10 @@ namespace NordeNex
             // Expand to cover player (so it looks eaten) and then destroy
             ShrinkManager.Instance.ShrinkObject(
                 gameObject, 
-                goOtherDirection: false, 
-                player1posShrunk: new Vector2(), 
-                player2posShrunk: new Vector2(),
-                removeAfterAnimation: true,
+                positionEnabled: false, 
+                startPos: new Vector2(), 
+                targetPos: new Vector2(),
+                scaleEnabled: true,
                 new Vector2(gameObject.transform.localScale.x, gameObject.transform.localScale.y),
                 new Vector2(0, 0),
                 Config.game.eatenShrinkTime,

@@ -307,7 +307,7 @@ namespace NordeNex
         {
             bool playerWon = false;
 
-            if (curGame.levelConfig.winCondition == WinCondition.Score)
+            if (curGame.levelConfig.winCondition == WinCondition.Points)
             {
                 
                 // Score wins also need the game to be active, which stops a second score win

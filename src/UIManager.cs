@@ -137,7 +137,7 @@ namespace NordeNex  {
     /// </summary>
     public void SetHowToWin(LevelConfigSO levelConfig)
     {
-      if (levelConfig.winCondition == WinCondition.Point)
+      if (levelConfig.winCondition == WinCondition.Points)
       {
         textHowToWin.text = string.Format( LocalizationManager.Instance.GetString(LocalizationIds.winConditionPoints), levelConfig.numPointsToWin);
       }
@@ -168,7 +168,7 @@ namespace NordeNex  {
     public void SetProgressTowardWinning(CurrentGameValues curGame)
     {
       LevelConfigSO levelConfig = curGame.levelConfig;
-      if (levelConfig.winCondition == WinCondition.Point)
+      if (levelConfig.winCondition == WinCondition.Points)
       {
         int pointsRemaining = levelConfig.numPointsToWin - curGame.score;
         // Clamped so a score past the target shows 0.

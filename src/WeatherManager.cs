@@ -112,7 +112,7 @@ namespace NordeNex {
             curWeatherEvent.GetEventName(), duration);
           yield return new WaitForSeconds(duration);
 
-          curWeatherEvent.StopEvent();
+          curWeatherEvent.StopEvent(false);
           Telemetry.LogEvent(TelemetryCategory.Gameplay, "WeatherEvent: Finished {0}",
             curWeatherEvent.GetEventName(), duration);
           curWeatherEvent = null;
