@@ -170,6 +170,8 @@ public class GameScene
 
     void BuildPrefabs()
     {
+        deathEffectPrefab = Pre("PlayerDeathEffect");
+        Sprite(deathEffectPrefab);
         BuildPlayerPrefab();
 
         ghostPrefab = Ghost("Ghost", EnemyType.Basic);
@@ -266,8 +268,6 @@ public class GameScene
         emitter.leftArcPos = Pre("LeftArc", petalEmitterPrefab.transform, -1, 1).transform;
         emitter.rightArcPos = Pre("RightArc", petalEmitterPrefab.transform, 1, 1).transform;
 
-        deathEffectPrefab = Pre("PlayerDeathEffect");
-        Sprite(deathEffectPrefab);
     }
 
     void BuildPlayerPrefab()
@@ -502,6 +502,14 @@ public class GameScene
         var version = Obj("Version", startGroup.transform, 7, -4.5f);
         version.AddComponent<Text>();
         version.AddComponent<VersionTextUpdater>();
+        // The start screen's ghost wears the antlers and flower grown so far.
+        var menuGhost = SpriteObj("MenuGhost", startGroup.transform, 5, 0);
+        var menuAntlers = Obj("MenuAntlers", menuGhost.transform, 0, 0.6f).AddComponent<AntlerGrowthBehavior>();
+        menuAntlers.levels = Enumerable.Range(1, 3).Select(level => new AntlerGrowthLevel
+        {
+            growthLevel = level,
+            items = new[] { SpriteObj("MenuAntler" + level, menuAntlers.transform, 0.3f * level - 0.6f, 0.3f, 40, 40) },
+        }).ToArray();
         var equalizer = Obj("TextBestFitEqualizer", startGroup.transform).AddComponent<TextBestFitEqualizer>();
         equalizer.textFields = startMenu.options.Select(o => o.GetComponent<Text>()).ToArray();
 
@@ -602,7 +610,8 @@ public class GameScene
         lb.letterUpArrow = SpriteObj("LetterUpArrow", newRecordGroup.transform, -4.5f, -2.5f, 30, 30).transform;
         lb.letterDownArrow = SpriteObj("LetterDownArrow", newRecordGroup.transform, -4.5f, -3.5f, 30, 30).transform;
         lb.newRecordCanvasGroup = newRecordGroup;
-        lb.allowableCharacters = new[] { "ABCDEFGHIJKLMNOPQRSTUVWXYZ", " 0123456789" };
+        // Space first: empty slots start as spaces, which the submitted name trims away.
+        lb.allowableCharacters = new[] { " ABCDEFGHIJKLMNOPQRSTUVWXYZ", "0123456789" };
     }
 
     void BuildGame()

@@ -140,7 +140,7 @@ public static class Program
 
     /// <summary>
     /// What would be drawn: each shown canvas group with its texts (and image fills), each visible
-    /// sprite with its object's name, position and scale, and the main camera.
+    /// sprite in the main camera's view with its object's name, position and scale, and the camera.
     /// </summary>
     public static string Screen()
     {
@@ -169,19 +169,25 @@ public static class Program
             }
             text.AppendLine($"[canvas] {group.name}: {string.Join(" | ", items)}");
         }
-        foreach (var sprite in objects.Select(o => o.GetComponent<SpriteRenderer>()).Where(s => s != null && s.enabled && Alpha(s.transform) > 0))
+        var camera = Camera.main;
+        var low = camera.ViewportToWorldPoint(Vector3.zero);
+        var high = camera.ViewportToWorldPoint(Vector3.one);
+        foreach (var sprite in objects.Select(o => o.GetComponent<SpriteRenderer>())
+            .Where(s => s != null && s.enabled && s.color.a > 0 && Alpha(s.transform) > 0 && InView(s.bounds, low, high)))
         {
             var p = sprite.transform.position;
             var s = sprite.transform.lossyScale;
             var alpha = sprite.color.a < 1 ? F($" alpha {sprite.color.a:0.00}") : "";
             text.AppendLine(F($"[sprite] {sprite.name} ({p.x:0.00}, {p.y:0.00}) scale ({s.x:0.00}, {s.y:0.00}){alpha}"));
         }
-        var camera = Camera.main;
         var light = UnityEngine.Object.FindObjectsOfType<Light>().FirstOrDefault();
         var c = camera.backgroundColor;
         text.AppendLine(F($"[camera] ({camera.transform.position.x:0.00}, {camera.transform.position.y:0.00}) background ({c.r:0.00}, {c.g:0.00}, {c.b:0.00}) light {light?.intensity ?? 0:0.00}"));
         return text.ToString();
     }
+
+    static bool InView(Bounds b, Vector3 low, Vector3 high) =>
+        b.max.x >= low.x && b.min.x <= high.x && b.max.y >= low.y && b.min.y <= high.y;
 
     static string F(FormattableString s) => s.ToString(CultureInfo.InvariantCulture);
 

@@ -1,7 +1,6 @@
 // Stands in for the game engine's GameObject: a named, taggable holder of components in a hierarchy.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
