@@ -439,8 +439,23 @@ public class GameScene
 
         campaignLevels = new[]
         {
-            Level("1-1 Points", false, plain, l => l.numPointsToWin = 30),
-            Level("1-2 Survive", false, plain, l => { l.winCondition = WinCondition.SurviveTime; l.timeToSurvive = 20; }),
+            Level("1-1 Points", false, plain, l =>
+            {
+                l.numPointsToWin = 30;
+                l.superchargeEnabled = true;
+                l.superchargeGhostsRequiredToFill = 2;
+                l.superchargeEnemySpawnRate = 1;
+            }),
+            Level("1-2 Survive", false, plain, l =>
+            {
+                l.winCondition = WinCondition.SurviveTime;
+                l.timeToSurvive = 20;
+                l.rainEnabled = true;
+                l.rainDuration = new Vector2(4, 4);
+                l.blizzardEnabled = true;
+                l.blizzardDuration = new Vector2(4, 4);
+                l.weatherEventFrequency = new Vector2(1, 2);
+            }),
             Level("1-3 Eat Any", false, plain, l => { l.winCondition = WinCondition.EnemyTypeCount; l.numEnemiesToEat = 3; }),
             Level("2-1 Eat Basic", false, plain, l =>
             {
