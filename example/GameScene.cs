@@ -328,6 +328,8 @@ public class GameScene
 
         player.darknessSpriteMask = Pre("DarknessMask", root);
         Sprite(player.darknessSpriteMask);
+        // Authored at the size PlayerBehavior.UpdateGlowSize gives the starting player (10 % of full size).
+        player.darknessSpriteMask.transform.localScale = new Vector3(34.2f, 34.2f, 1);
         player.darknessSpriteMask.SetActive(false);
 
         var antlers = Pre("Antlers", root, 0, 0.6f);
