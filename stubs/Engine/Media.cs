@@ -114,16 +114,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
-        /// <summary>Local bounds in world units, around the pivot.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = rect.size / pixelsPerUnit;
-                return new Bounds((rect.size * 0.5f - pivot) / pixelsPerUnit, size);
-            }
-        }
-
         /// <summary>pivot is normalized (0..1 of the rect), as in the engine.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
