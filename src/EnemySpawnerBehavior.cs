@@ -206,7 +206,7 @@ namespace NordeNex
                 // and 1.4 triggers a change.
                 if (Mathf.Abs(1 - heightRatio) < enemySimiliarSizeThreshold) {
                     // Player is big, so when spawning a similar-sized enemy, either make it significantly
-                    // bigger or smaller
+                    // bigger or smaller, never below the smallest spawn size
 
                     bool decreaseSize = UnityEngine.Random.Range(0, 2) == 0;
                     float sizeChange = Config.game.enemySimilarSizeChangeScaleFactor;
@@ -214,8 +214,8 @@ namespace NordeNex
                         sizeChange *= -1;
                     }
 
-                    newEnemyScale.x += sizeChange;
-                    newEnemyScale.y += sizeChange;
+                    newEnemyScale.x = Mathf.Max(newEnemyScale.x + sizeChange, Config.game.enemySpawnMinScaleFactor);
+                    newEnemyScale.y = Mathf.Max(newEnemyScale.y + sizeChange, Config.game.enemySpawnMinScaleFactor);
                     enemyObject.transform.localScale = newEnemyScale;
                 }
             }
@@ -234,6 +234,7 @@ namespace NordeNex
         {
             // The y component is discarded, so any deviation is measured from pure horizontal.
             direction.y = 0;
+            direction = direction.normalized;
             if (angleDeviation != Vector2.zero) {
                 bool clockwise = (UnityEngine.Random.Range(0, 2) == 0);
                 int signOfAngle = clockwise ? -1 : 1;

@@ -194,7 +194,7 @@ namespace NordeNex
             // Kick off a coroutine to check for win condition because not all win conditions are based on events
             if (levelConfig.winCondition == WinCondition.SurviveTime)
             {
-                IEnumerator xCoroutine = CheckForSurviveTimeWin();
+                IEnumerator xCoroutine = CheckForSurviveTimeWin(curGame.gameId);
                 gameManager.StartCoroutine(xCoroutine);
             }
 
@@ -233,12 +233,12 @@ namespace NordeNex
         }
 
         /// <summary>
-        /// Polls every checkForSurviveTimeWinFrequency seconds and ends only on a win; a loss or
-        /// quit does not stop it.
+        /// Polls every checkForSurviveTimeWinFrequency seconds and ends on a win, or once its game
+        /// is quit or replaced.
         /// </summary>
-        IEnumerator CheckForSurviveTimeWin()
+        IEnumerator CheckForSurviveTimeWin(Guid gameId)
         {
-            while (true)
+            while (curGame != null && curGame.gameId == gameId && !curGame.isQuit)
             {
                 bool playerWon = CheckForGameWon();
                 if (playerWon) break;
@@ -311,7 +311,7 @@ namespace NordeNex
             {
                 
                 // Score wins also need the game to be active, which stops a second score win
-                // during the win animation; other conditions have no such check.
+                // during the win animation; survive-time wins check the same.
                 if (curGame.score >= curGame.levelConfig.numPointsToWin && GlobalStateManager.Instance.CanPlayerWin())
                 {
                     playerWon = true;
@@ -319,7 +319,7 @@ namespace NordeNex
             }
             else if (curGame.levelConfig.winCondition == WinCondition.SurviveTime)
             {
-                if (curGame.playTimeStopwatch.Elapsed.TotalSeconds >= curGame.levelConfig.timeToSurvive)
+                if (curGame.playTimeStopwatch.Elapsed.TotalSeconds >= curGame.levelConfig.timeToSurvive && GlobalStateManager.Instance.CanPlayerWin())
                 {
                     playerWon = true;
                 }

@@ -119,9 +119,13 @@ namespace NordeNex {
 
         /// <summary>
         /// Counts surviving endpoints across all current lasers; a pair with one survivor shows
-        /// that survivor as sad. The instanceId argument is not read. Assumes curInfo is non-null.
+        /// that survivor as sad. The instanceId argument is not read. With no lasers left (the
+        /// spawner turned off) there is nothing to update.
         /// </summary>
         public void EndpointEaten(int instanceId) {
+            if (curInfo == null) {
+                return;
+            }
             int numLasersStillActive = 0;
             
             // Update the enemy faces if they've been eaten

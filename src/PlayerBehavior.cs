@@ -321,12 +321,9 @@ namespace NordeNex
 
             // Ratio 0..1 turned into a percentage.
             float percentSmall = GhostGameManager.Instance.GetPlayerFullSizeRatio() * 100;
-            // small multiplier shrinks when small
-            if (percentSmall < 39)
-            {
-                float multiplier = m * percentSmall + b;
-                darknessSpriteMask.transform.localScale = new Vector3(multiplier, multiplier, 1);
-            }
+            // small multiplier shrinks when small, and is held at its 39 % size from there on
+            float multiplier = m * Mathf.Min(percentSmall, 39) + b;
+            darknessSpriteMask.transform.localScale = new Vector3(multiplier, multiplier, 1);
 
             // special supercharge boost
             bool supercharge = GhostGameManager.Instance.curGame.hasSupercharge;

@@ -220,9 +220,10 @@ namespace NordeNex
         {
             // Sprites are created at 100 pixels per world unit.
             float pixelToWorldUnits = 100;
-            // File order from GetFiles is not guaranteed, which is why frame names are
-            // zero-padded; every file in the folder is loaded as a frame.
+            // File order from GetFiles is not guaranteed, so the names, zero-padded for
+            // ordering, are sorted; every file in the folder is loaded as a frame.
             string[] sprites = Directory.GetFiles(snapshotFolder);
+            Array.Sort(sprites, StringComparer.Ordinal);
             Sprite[] spritesToLoad = new Sprite[sprites.Length];
             for(int i = 0; i < sprites.Length; i++)
             {

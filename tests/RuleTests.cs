@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using NordeNex;
 using UnityEngine;
@@ -66,6 +67,28 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void SurviveTime_ALostLevelIsNotWonLaterAndItsPollEndsWithItsGame()
+    {
+        var s = Build();
+        Run(1);
+        s.campaignLevels[1].timeToSurvive = 0.4f;
+        Campaign(1);
+        GhostOnPlayer(s.ghostPrefab, 3);                  // lost
+        System.Threading.Thread.Sleep(450);
+        Run(0.5f);
+        Assert.False(StorageManager.IsLevelComplete("L1"));
+        Assert.False(State.isShowingWinningAnimation);
+
+        Campaign(3);                                      // won once, not again by the old poll
+        GhostOnPlayer(s.ghostPrefab, 0.5f);
+        GhostOnPlayer(s.ghostPrefab, 0.5f);
+        Assert.False(State.isGameActive);
+        int count = s.sfxSource.oneShotCount;
+        Run(0.5f);
+        Assert.Equal(count, s.sfxSource.oneShotCount);
+    }
+
+    [Fact]
     public void Growth_EqualHeightEatsAndTheGrowthFollowsTheRatioAndMultipliers()
     {
         var s = Build(configure: c => c.testConfig.bonusGrowthMultiplier = 3);
@@ -119,14 +142,20 @@ public class RuleTests : GameTest
         s.endlessLevels[1].numPointsToWin = 1000;
         s.endlessLevels[1].windEnabled = false;
         StartEndless();
+        Player.AddSizeMultipier(3);                       // 40 %: the light's base is held
         GhostOnPlayer(s.shatterBugPrefab, 0.5f, true);    // a shatter bug is never charged
         Assert.Equal(0, Game.superchargeFill);
         for (int i = 0; i < 3; i++) GhostOnPlayer(s.ghostPrefab, 0.5f, true);
         Assert.True(Game.hasSupercharge);
-        GhostOnPlayer(s.ghostPrefab, 0.5f, true);         // lost while boosting
+        var mask = Player.darknessSpriteMask.transform;
+        float held = -0.66f * 39 + 40.8f;
+        Assert.Equal(held * 1.1f, mask.localScale.x, 3);
+        GhostOnPlayer(s.ghostPrefab, 0.5f, true);         // lost while boosting, the light stays
+        Assert.Equal(held * 1.1f, mask.localScale.x, 3);
         Run(8.1f);
         Assert.False(Game.hasSupercharge);
         Assert.Equal(0, Game.superchargeFill);
+        Assert.Equal(held, mask.localScale.x, 3);
     }
 
     [Fact]
@@ -336,6 +365,57 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void LaserEnd_EatenForTheRoundsWinThrowsNothing()
+    {
+        var s = Build();
+        StartEndless();
+        s.laserSpawner.StartCoroutine(s.laserSpawner.TriggerLaserEvent(false));
+        Host.Frame();
+        Game.score = Game.levelConfig.numPointsToWin - 10;
+        var output = new StringWriter();
+        var old = System.Console.Out;
+        System.Console.SetOut(output);
+        try
+        {
+            Player.transform.position = All<LaserEndpoint>()[0].transform.position;
+            Host.Frame();
+            Host.Frame();
+        }
+        finally
+        {
+            System.Console.SetOut(old);
+        }
+        Assert.True(State.isInEndlessResetTransition);
+        Assert.DoesNotContain("Exception", output.ToString());
+    }
+
+    [Fact]
+    public void Blizzard_GhostsKeepTheirSpeedWhenItTurnsThemAndWhenItEnds()
+    {
+        var s = Build();
+        StartEndless();
+        var ghost = s.enemySpawner.SpawnThisMonster(s.ghostPrefab, false, 0.5f, 0.5f).GetComponent<EnemyBaseBehavior>();
+        s.enemySpawner.SetBlizzardAngleDeviation(true, new Vector2(30, 40), true);
+        Assert.NotEqual(0, ghost.direction.y);
+        Assert.Equal(1, ghost.direction.magnitude, 4);
+        s.enemySpawner.SetBlizzardAngleDeviation(false, Vector2.zero, true);
+        Assert.Equal(0, ghost.direction.y);
+        Assert.Equal(1, ghost.direction.magnitude, 4);
+    }
+
+    [Fact]
+    public void Recording_FramesReadBackInTheirNamesOrder()
+    {
+        var s = Build();
+        string dir = Path.Combine(folder, "frames");
+        Directory.CreateDirectory(dir);
+        foreach (int i in new[] { 3, 0, 5, 1, 4, 2 })
+            File.WriteAllBytes(Path.Combine(dir, $"image-{i:00000}.png"), new Texture2D(i + 1, 1).EncodeToPNG());
+        var frames = s.screenCapture.GetSnapshotSprites(dir);
+        Assert.Equal(new[] { 1f, 2, 3, 4, 5, 6 }, frames.Select(f => f.rect.width));
+    }
+
+    [Fact]
     public void Volume_SliderFloorIsMinus60DbAndTheEndStopIsSilent()
     {
         var s = Build();
@@ -405,7 +485,7 @@ public class RuleTests : GameTest
         Assert.Contains(ghosts, g => g.x > 0);
         double wavy = ghosts.Count(g => g.name.StartsWith("Wavy")) / (double)ghosts.Count;
         Assert.InRange(wavy, 0.1, 0.4);                   // weight 1 of 4
-        Assert.All(ghosts, g => Assert.InRange(System.Math.Abs(g.scale), 0.5f, 2.8f));
+        Assert.All(ghosts, g => Assert.InRange(g.scale, 0.5f, 2.8f));   // a similar-size step down stays upright
         Assert.True(ghosts.Select(g => g.scale).Distinct().Count() > 20);
     }
 }
