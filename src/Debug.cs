@@ -7,11 +7,6 @@ namespace NordeNex
     /// </summary>
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            UnityEngine.Debug.Log(message);
-        }
-
         public static void Log(string format, params object[] args)
         {
             UnityEngine.Debug.Log(Format(format, args));

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class CameraFilterPack_Blizzard : MonoBehaviour
 {
-    public float Intensity = 1f;
 }
 
 public class CameraFilterPack_Atmosphere_Rain : MonoBehaviour

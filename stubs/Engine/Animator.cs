@@ -35,12 +35,10 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetTrigger(string name) { parameters[name] = true; }
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         /// <summary>Stand-in reader: true once SetTrigger was called (nothing consumes it).</summary>
         public bool GetTrigger(string name) => GetBool(name);
 

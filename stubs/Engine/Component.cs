@@ -17,12 +17,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
 
-        public string tag
-        {
-            get { return go.tag; }
-            set { go.tag = value; }
-        }
-
         internal override string GetName() => go != null ? go.name : base.GetName();
         internal override void SetName(string value)
         {
@@ -31,8 +25,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 
         /// <summary>Live: not being destroyed and its object active in the scene.</summary>
@@ -61,7 +53,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => isOn;
         internal override bool SelfEnabled => enabledFlag;
     }
 
@@ -72,11 +63,6 @@ namespace UnityEngine
 
         /// <summary>Stops the coroutine that was started with this enumerator.</summary>
         public void StopCoroutine(IEnumerator routine) => Coroutine.Stop(this, routine);
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
 
         public void StopAllCoroutines() => Coroutine.StopAll(this);
 

@@ -31,7 +31,6 @@ namespace UnityEngine
         internal bool done;
         int resumeFrame;
         float resumeTime;
-        Coroutine waitingFor;
 
         Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -88,7 +87,6 @@ namespace UnityEngine
                     continue;
                 }
                 if (Time.frameCount < co.resumeFrame || Time.time < co.resumeTime) continue;
-                if (co.waitingFor != null && !co.waitingFor.done) continue;
                 co.Step();
             }
             running.RemoveAll(co => co.done);
@@ -96,7 +94,6 @@ namespace UnityEngine
 
         void Step()
         {
-            waitingFor = null;
             resumeTime = 0f;
             while (!done && stack.Count > 0)
             {
@@ -126,7 +123,6 @@ namespace UnityEngine
                 }
                 resumeFrame = Time.frameCount + 1;
                 if (yielded is WaitForSeconds wait) resumeTime = Time.time + wait.seconds;
-                else if (yielded is Coroutine other) waitingFor = other;
                 return;
             }
             done = true;

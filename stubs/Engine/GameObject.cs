@@ -15,7 +15,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, true) { }
 
         internal GameObject(string name, bool prefab, bool active)
@@ -74,21 +73,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c)) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
         /// <summary>On this object and its descendants, depth first.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -105,8 +89,6 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the method on every MonoBehaviour of this object that has one.</summary>
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
-
         public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray())

@@ -2,7 +2,6 @@
 // (Awake, OnEnable, Start, Update, ...), frames, Destroy, and the host's controls (scene load, prefabs,
 // keys, reset).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -172,7 +171,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Calls the script's method of that name (any access, inherited too). With an argument a
-        /// one-parameter form is preferred; a returned IEnumerator runs as a coroutine.
+        /// one-parameter form is preferred.
         /// </summary>
         internal static void Send(MonoBehaviour mb, string name, object arg = null, bool hasArg = false)
         {
@@ -191,7 +190,7 @@ namespace UnityEngine
             }
             try
             {
-                if (m.Invoke(mb, args) is IEnumerator routine) mb.StartCoroutine(routine);
+                m.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {

@@ -7,20 +7,11 @@ namespace UnityEngine
     /// <summary>The engine's key codes (same values).</summary>
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Quote = 39, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        Semicolon = 59, Equals = 61, LeftBracket = 91, Backslash = 92, RightBracket = 93, BackQuote = 96,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadEnter = 271,
+        Backspace = 8, Return = 13, Escape = 27, Space = 32,
+        Alpha1 = 49, Alpha2, Alpha3, Alpha4,
+        A = 97, C = 99, D = 100, F = 102, P = 112, Q = 113, S = 115, W = 119, X = 120, Z = 122,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+        Mouse0 = 323,
     }
 
     public static class Input
@@ -33,12 +24,10 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         /// <summary>True only on the frame the key went down.</summary>
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
@@ -52,9 +41,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-
-        /// <summary>No smoothing here: the same as GetAxisRaw.</summary>
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 
         static float Axis(KeyCode plus1, KeyCode plus2, KeyCode minus1, KeyCode minus2)
         {

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
     }
@@ -108,10 +107,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        /// <summary>In pixels from the rect's bottom-left corner, like the engine.</summary>
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         /// <summary>pivot is normalized (0..1 of the rect), as in the engine.</summary>
@@ -119,9 +115,7 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
-                pivot = Vector2.Scale(pivot, rect.size),
                 pixelsPerUnit = pixelsPerUnit,
             };
         }
@@ -134,20 +128,6 @@ namespace UnityEngine
         /// <summary>Stand-in: the engine builds materials from a shader.</summary>
         public Material() { }
 
-        public Material(Material source)
-        {
-            foreach (var pair in source.offsets)
-            {
-                offsets[pair.Key] = pair.Value;
-            }
-        }
-
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
     }
@@ -156,14 +136,12 @@ namespace UnityEngine
     {
         public string text { get; private set; }
 
-        public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { this.text = text; }
     }
 
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     /// <summary>Nothing is drawn: labels go nowhere.</summary>
@@ -175,7 +153,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public class AudioClip : Object
@@ -251,8 +228,6 @@ namespace UnityEngine
                 startTime += Time.time - pauseTime;
             }
         }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

@@ -37,7 +37,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object x, Object y) => !(x == y);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
@@ -46,8 +45,6 @@ namespace UnityEngine
         /// <summary>Takes effect at the end of the frame once `t` scaled seconds have passed.</summary>
         public static void Destroy(Object obj, float t = 0f) => Host.QueueDestroy(obj, t);
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, position, rotation);
 
@@ -67,12 +64,6 @@ namespace UnityEngine
                 if (c is T t && !c.destroyed && c.gameObject.activeInHierarchy) found.Add(t);
             }
             return found.ToArray();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
         }
 
         internal Object ShallowCopy()
@@ -193,19 +184,12 @@ namespace UnityEngine
             }
         }
 
-        static Type ElementType(Type t)
-        {
-            if (t.IsArray && t.GetArrayRank() == 1) return t.GetElementType();
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return t.GetGenericArguments()[0];
-            return null;
-        }
-
         static bool IsSerializable(Type t)
         {
-            Type element = ElementType(t);
+            Type element = JsonUtility.ElementType(t);
             if (element != null)
             {
-                return ElementType(element) == null && IsSerializable(element);
+                return JsonUtility.ElementType(element) == null && IsSerializable(element);
             }
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
             {
@@ -232,7 +216,7 @@ namespace UnityEngine
                 return map.TryGetValue(obj, out object inside) ? inside : obj;
             }
             Type type = value.GetType();
-            Type element = ElementType(type);
+            Type element = JsonUtility.ElementType(type);
             if (element != null)
             {
                 if (value is Array array)

@@ -1,4 +1,4 @@
-// Stands in for the game engine's renderers (Renderer, SpriteRenderer, SpriteMask, TrailRenderer): they keep
+// Stands in for the game engine's renderers (Renderer, SpriteRenderer, TrailRenderer): they keep
 // their settings and report bounds; nothing is drawn.
 using System;
 
@@ -8,20 +8,12 @@ namespace UnityEngine
     {
         None,
         VisibleInsideMask,
-        VisibleOutsideMask,
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material sharedMaterial;
-
-        /// <summary>The same material as sharedMaterial (no per-renderer copy is made).</summary>
-        public Material material
-        {
-            get { return sharedMaterial; }
-            set { sharedMaterial = value; }
-        }
 
         /// <summary>The sprite's size in world units times |lossyScale|, centred on the position.</summary>
         public Bounds bounds
@@ -44,13 +36,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public SpriteMaskInteraction maskInteraction;
-
-        internal override Sprite ShownSprite => sprite;
-    }
-
-    public class SpriteMask : Renderer
-    {
-        public Sprite sprite;
 
         internal override Sprite ShownSprite => sprite;
     }

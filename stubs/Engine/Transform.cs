@@ -32,9 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-
         public Vector3 position
         {
             get { return parentTransform is null ? localPosition : parentTransform.TransformPoint(localPosition); }
@@ -45,12 +42,6 @@ namespace UnityEngine
         {
             get { return parentTransform is null ? localRotation : parentTransform.rotation * localRotation; }
             set { localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 localEulerAngles
@@ -69,7 +60,6 @@ namespace UnityEngine
         }
 
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -98,8 +88,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         /// <summary>With worldPositionStays the world position, rotation and scale are kept.</summary>
         public void SetParent(Transform newParent, bool worldPositionStays)

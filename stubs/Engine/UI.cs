@@ -46,7 +46,6 @@ namespace UnityEngine.UI
         float fill = 1f;
 
         public Color color = Color.white;
-        public Sprite sprite;
 
         public float fillAmount
         {
@@ -77,7 +76,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         public void Invoke()
         {

@@ -47,7 +47,7 @@ namespace Fungus
         }
 
         /// <summary>Runs the commands now and onComplete once the block's duration has passed.</summary>
-        public bool ExecuteBlock(Block block, int commandIndex = 0, Action onComplete = null)
+        public bool ExecuteBlock(Block block, Action onComplete = null)
         {
             if (block == null)
             {

@@ -1,4 +1,4 @@
-// Stands in for the Rewired input plugin: player 0's actions read from the keyboard stand-in (UnityEngine.Input).
+// Stands in for the Rewired input plugin: the players (GetPlayer serves any id) read their actions from the keyboard stand-in (UnityEngine.Input).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,7 @@ namespace Rewired
             {
                 if (!byId.TryGetValue(playerId, out Player player))
                 {
-                    player = new Player(playerId);
+                    player = new Player();
                     byId[playerId] = player;
                 }
                 return player;
@@ -37,10 +37,6 @@ namespace Rewired
             { "Cancel", new[] { KeyCode.Escape, KeyCode.Backspace, KeyCode.X } },
             { "Pause", new[] { KeyCode.P } },
         };
-
-        public int id { get; private set; }
-
-        public Player(int id) { this.id = id; }
 
         public bool GetButtonDown(string actionName) => AnyKey(actionName, Input.GetKeyDown);
         public bool GetButtonUp(string actionName) => AnyKey(actionName, Input.GetKeyUp);
