@@ -248,6 +248,9 @@ public class GameScene
         Sprite(laserBeamPrefab, 20, 128);
         Box(laserBeamPrefab, 0.2f, 1.28f, true);
         laserBeamPrefab.AddComponent<Laser>();
+        var warningZone = Pre("LaserWarningZone", laserBeamPrefab.transform);
+        Box(warningZone, 0.6f, 1.28f, true);
+        warningZone.AddComponent<LaserWarningZone>();
 
         raindropPrefab = Pre("Raindrop");
         raindropPrefab.transform.localScale = new Vector3(0.3f, 0.3f, 1);
@@ -279,6 +282,7 @@ public class GameScene
         Box(playerPrefab, 1, 1, false);
         var player = playerPrefab.AddComponent<PlayerBehavior>();
         var movement = playerPrefab.AddComponent<PlayerMovement>();
+        body.drag = movement.drag;                          // the authored drag, used while moving
         playerPrefab.AddComponent<BoundToScreenBehavior>();
         player.animator = playerPrefab.AddComponent<Animator>();
         player.trailRenderer = playerPrefab.AddComponent<TrailRenderer>();
@@ -403,21 +407,18 @@ public class GameScene
         });
         var laserLevel = Level("Endless Lasers Supercharge Wind", true, mixed, l =>
         {
-            l.numPointsToWin = 40;
-            l.laserGhostEnabled = true;
-            l.laserGhostSpawnFrequency = new Vector2(3, 5);
-            l.laserGhostDangerDuration = 3;
-            l.superchargeEnabled = true;
-            l.superchargeGhostsRequiredToFill = 3;
-            l.superchargeEnemySpawnRate = 0.3f;
-            l.superchargeDuration = 8;
+            l.numPointsToWin = 100;
+            Lasers(l);
+            Supercharge(l);
             l.windEnabled = true;
             l.windDuration = new Vector2(4, 4);
             l.weatherEventFrequency = new Vector2(2, 4);
         });
         var stormLevel = Level("Endless Rain Blizzard Darkness", true, mixed, l =>
         {
-            l.numPointsToWin = 80;
+            l.numPointsToWin = 200;
+            Lasers(l);
+            Supercharge(l);
             l.rainEnabled = true;
             l.rainDuration = new Vector2(5, 5);
             l.raindropFrequency = new Vector2(0.3f, 0.6f);
@@ -479,6 +480,22 @@ public class GameScene
     static EnemyConfig Enemy(GameObject prefab, int weight) => new EnemyConfig { prefab = prefab, spawnWeight = weight };
 
     // A level with every ghost ability and weather off, then the given changes.
+    static void Lasers(LevelConfigSO l)
+    {
+        l.laserGhostEnabled = true;
+        l.laserGhostSpawnFrequency = new Vector2(3, 5);
+        l.laserGhostDangerDuration = 3;
+    }
+
+    // Half the ghosts charged, so three are eaten within a round.
+    static void Supercharge(LevelConfigSO l)
+    {
+        l.superchargeEnabled = true;
+        l.superchargeGhostsRequiredToFill = 3;
+        l.superchargeEnemySpawnRate = 0.5f;
+        l.superchargeDuration = 8;
+    }
+
     static LevelConfigSO Level(string name, bool endless, EnemyConfig[] enemies, System.Action<LevelConfigSO> setup)
     {
         var level = ScriptableObject.CreateInstance<LevelConfigSO>();

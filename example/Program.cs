@@ -22,9 +22,13 @@ public static class Program
         ["right"] = KeyCode.RightArrow, ["enter"] = KeyCode.Return, ["esc"] = KeyCode.Escape, ["space"] = KeyCode.Space,
     };
 
+    static GameScene scene;
+
     public static void Main(string[] args)
     {
-        GameScene.Build(args.Contains("--test-config"));
+        // --test-config may be followed by name=value pairs that set the test config's fields.
+        scene = GameScene.Build(args.Contains("--test-config"), config => Set(config.testConfig, args.Where(a => a.Contains('='))));
+        scene.inputManager.useRewired = args.Contains("--rewired");
 
         var lines = new BlockingCollection<string>();
         var reader = new Thread(() =>
@@ -125,6 +129,28 @@ public static class Program
         return true;
     }
 
+    // Sets each name=value on the object's field of that name; a bad pair is reported and skipped.
+    static void Set(object target, IEnumerable<string> pairs)
+    {
+        foreach (var pair in pairs)
+        {
+            var parts = pair.Split('=', 2);
+            var field = target.GetType().GetField(parts[0]);
+            try
+            {
+                if (field == null)
+                {
+                    throw new ArgumentException($"no setting \"{parts[0]}\"");
+                }
+                field.SetValue(target, Convert.ChangeType(parts[1], field.FieldType, CultureInfo.InvariantCulture));
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+            {
+                Console.WriteLine($"Cannot read \"{pair}\": {e.Message}");
+            }
+        }
+    }
+
     static KeyCode Key(string name)
     {
         if (Aliases.TryGetValue(name, out var alias))
@@ -178,8 +204,19 @@ public static class Program
             var p = sprite.transform.position;
             var s = sprite.transform.lossyScale;
             var alpha = sprite.color.a < 1 ? F($" alpha {sprite.color.a:0.00}") : "";
-            text.AppendLine(F($"[sprite] {sprite.name} ({p.x:0.00}, {p.y:0.00}) scale ({s.x:0.00}, {s.y:0.00}){alpha}"));
+            var z = sprite.transform.rotation.eulerAngles.z;
+            var angle = Math.Round(z, 1) % 360 != 0 ? F($" angle {z:0.0}") : "";
+            var animator = sprite.GetComponent<Animator>();
+            var states = animator == null ? "" : string.Concat(animator.integerParameters.Select(i => $" {i.Key} {i.Value}"));
+            text.AppendLine(F($"[sprite] {sprite.name} ({p.x:0.00}, {p.y:0.00}) scale ({s.x:0.00}, {s.y:0.00}){alpha}{angle}{states}"));
         }
+        var sources = UnityEngine.Object.FindObjectsOfType<AudioSource>();
+        var playing = sources.Where(a => a.isPlaying).Select(a => a.clip.name);
+        var oneShot = sources.Where(a => a.lastOneShotClip != null).OrderBy(a => a.lastOneShotTime).LastOrDefault()?.lastOneShotClip.name ?? "none";
+        float music = 0, sfx = 0;
+        scene?.mixer.GetFloat("MusicVolume", out music);
+        scene?.mixer.GetFloat("SfxVolume", out sfx);
+        text.AppendLine(F($"[audio] playing: {string.Join(", ", playing)}; last one-shot: {oneShot}; MusicVolume {music:0.0} dB, SfxVolume {sfx:0.0} dB"));
         var light = UnityEngine.Object.FindObjectsOfType<Light>().FirstOrDefault();
         var c = camera.backgroundColor;
         text.AppendLine(F($"[camera] ({camera.transform.position.x:0.00}, {camera.transform.position.y:0.00}) background ({c.r:0.00}, {c.g:0.00}, {c.b:0.00}) light {light?.intensity ?? 0:0.00}"));

@@ -21,6 +21,13 @@ public class GameJobTests : GameTest
         Assert.True(Player.GetComponent<PlayerMovement>().tail1.localPosition.x < -0.5f);
         Hold(2, KeyCode.LeftArrow);
         Assert.True(Player.transform.localScale.x < 0);
+        var body = Player.GetComponent<Rigidbody2D>();
+        Host.KeyDown(KeyCode.LeftArrow);
+        Run(1.5f);
+        float speed = body.velocity.x;
+        Run(0.5f);
+        Host.KeyUp(KeyCode.LeftArrow);
+        Assert.Equal(speed, body.velocity.x, 1);          // the authored drag gives a top speed
         Hold(6, KeyCode.LeftArrow);                       // held inside the screen
         float left = s.mainCamera.ViewportToWorldPoint(Vector3.zero).x;
         Assert.InRange(Player.transform.position.x, left, left + 1);

@@ -102,7 +102,7 @@ public abstract class GameTest : IDisposable
     protected static PlayerBehavior Player => Game.player;
 
     // Starts an endless game from the start screen: Confirm on Endless, then the "View Game" block.
-    // The test config's endlessModeStartLevel picks the tier: 0 shields, 1 lasers/supercharge/wind, 2 storm/darkness.
+    // The test config's endlessModeStartLevel picks the tier: 0 shields, 1 lasers/supercharge/wind, 2 storm/darkness with lasers/supercharge.
     protected void StartEndless()
     {
         Run(1);

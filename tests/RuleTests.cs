@@ -358,6 +358,12 @@ public class RuleTests : GameTest
         var beam = All<Laser>()[0].transform;
         Assert.Equal(-2 * x / 1.28f, beam.localScale.y, 3);
         Assert.Equal(90, beam.rotation.eulerAngles.z, 2);
+        Player.transform.position = new Vector3(0, 0.7f, 0);   // beside the beam, in its warning zone
+        Host.Frame();
+        Assert.Equal(PlayerBehavior.mouthStateGrimacing, Player.animator.GetInteger("MouthState"));
+        Player.transform.position = new Vector3(0, 4, 0);
+        Host.Frame();
+        Assert.Equal(PlayerBehavior.mouthStateHappyClosedMouth, Player.animator.GetInteger("MouthState"));
         Assert.True(RunUntil(() => All<LaserEndpoint>().Length == 0, 7));
         s.laserSpawner.StartCoroutine(s.laserSpawner.TriggerLaserEvent(false));
         Host.Frame();

@@ -2,6 +2,7 @@
 // sends the clip's events), RuntimeAnimatorController, AnimationClip, AnimationEvent and Animation.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -39,6 +40,9 @@ namespace UnityEngine
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+        /// <summary>Stand-in reader: the integer parameters set so far, by name.</summary>
+        public IEnumerable<KeyValuePair<string, int>> integerParameters =>
+            parameters.Where(p => p.Value is int).Select(p => new KeyValuePair<string, int>(p.Key, (int)p.Value));
         /// <summary>Stand-in reader: true once SetTrigger was called (nothing consumes it).</summary>
         public bool GetTrigger(string name) => GetBool(name);
 

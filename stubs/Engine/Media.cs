@@ -183,6 +183,8 @@ namespace UnityEngine
 
         /// <summary>Stand-in reader: the last clip given to PlayOneShot.</summary>
         public AudioClip lastOneShotClip { get; private set; }
+        /// <summary>Stand-in reader: the game time of the last PlayOneShot.</summary>
+        public float lastOneShotTime { get; private set; }
         /// <summary>Stand-in reader: how many times PlayOneShot was called.</summary>
         public int oneShotCount { get; private set; }
 
@@ -232,6 +234,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             lastOneShotClip = clip;
+            lastOneShotTime = Time.time;
             oneShotCount++;
         }
     }
