@@ -479,7 +479,6 @@ public class GameScene
 
     static EnemyConfig Enemy(GameObject prefab, int weight) => new EnemyConfig { prefab = prefab, spawnWeight = weight };
 
-    // A level with every ghost ability and weather off, then the given changes.
     static void Lasers(LevelConfigSO l)
     {
         l.laserGhostEnabled = true;
@@ -496,6 +495,7 @@ public class GameScene
         l.superchargeDuration = 8;
     }
 
+    // A level with every ghost ability and weather off, then the given changes.
     static LevelConfigSO Level(string name, bool endless, EnemyConfig[] enemies, System.Action<LevelConfigSO> setup)
     {
         var level = ScriptableObject.CreateInstance<LevelConfigSO>();

@@ -136,12 +136,13 @@ public static class Program
         {
             var parts = pair.Split('=', 2);
             var field = target.GetType().GetField(parts[0]);
+            if (field == null)
+            {
+                Console.WriteLine($"Cannot read \"{pair}\": no setting \"{parts[0]}\"");
+                continue;
+            }
             try
             {
-                if (field == null)
-                {
-                    throw new ArgumentException($"no setting \"{parts[0]}\"");
-                }
                 field.SetValue(target, Convert.ChangeType(parts[1], field.FieldType, CultureInfo.InvariantCulture));
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
