@@ -414,9 +414,11 @@ public class GameScene
             l.windDuration = new Vector2(4, 4);
             l.weatherEventFrequency = new Vector2(2, 4);
         });
+        // The last tier repeats and the score carries over, so it is won by size, which each round resets.
         var stormLevel = Level("Endless Rain Blizzard Darkness", true, mixed, l =>
         {
-            l.numPointsToWin = 200;
+            l.winCondition = WinCondition.ReachSize;
+            l.sizeToReach = 0.2f;
             Lasers(l);
             Supercharge(l);
             l.rainEnabled = true;

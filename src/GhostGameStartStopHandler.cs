@@ -415,6 +415,7 @@ namespace NordeNex
             Telemetry.LogEvent(TelemetryCategory.Gameplay, 
                 "Player lost. Reason: \"{0}\", Playtime: {1}, Score: {2}, Ghosts eaten: {3}", 
                 reason, curGame.playTimeStopwatch.Elapsed.ToSimpleString(), curGame.score, curGame.totalEnemyCount);
+            curGame.playTimeStopwatch.Stop();
             StopGame();
 
             // Safe because can't lose two games at once

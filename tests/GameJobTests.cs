@@ -84,6 +84,20 @@ public class GameJobTests : GameTest
         Assert.Equal(1, Player.transform.localScale.y, 2);
         Assert.Same(s.endlessLevels[1], Game.levelConfig);
         Assert.Equal(1, s.superchargeGroup.alpha);        // the laser tier has supercharge
+
+        Game.score = Game.levelConfig.numPointsToWin - 10;
+        GhostOnPlayer(s.ghostPrefab, 0.5f);
+        Assert.True(RunUntil(() => !State.isInEndlessResetTransition, 10));
+        for (int round = 0; round < 2; round++)           // the last tier's rounds are won by growing, not by one eat
+        {
+            Assert.Same(s.endlessLevels[2], Game.levelConfig);
+            GhostOnPlayer(s.ghostPrefab, 0.5f);
+            Assert.False(State.isInEndlessResetTransition);
+            Player.AddSizeMultipier(1);
+            GhostOnPlayer(s.ghostPrefab, 0.5f);
+            Assert.True(State.isInEndlessResetTransition);
+            Assert.True(RunUntil(() => !State.isInEndlessResetTransition, 10));
+        }
     }
 
     [Fact]

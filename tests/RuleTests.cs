@@ -74,8 +74,10 @@ public class RuleTests : GameTest
         s.campaignLevels[1].timeToSurvive = 0.4f;
         Campaign(1);
         GhostOnPlayer(s.ghostPrefab, 3);                  // lost
-        System.Threading.Thread.Sleep(450);
+        string left = s.uiManager.progressTowardsWinning.text;
+        System.Threading.Thread.Sleep(1450);              // the clock would read past -1 s
         Run(0.5f);
+        Assert.Equal(left, s.uiManager.progressTowardsWinning.text);
         Assert.False(StorageManager.IsLevelComplete("L1"));
         Assert.False(State.isShowingWinningAnimation);
 
