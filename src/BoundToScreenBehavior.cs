@@ -25,6 +25,9 @@ namespace NordeNex
         Renderer myRenderer;
         Rigidbody2D myRigidbody;
 
+        // How far inside the opposite edge's threshold a wrapped object lands.
+        const float wrapInset = 0.01f;
+
         private void Awake()
         {
             Instance = this;
@@ -61,9 +64,10 @@ namespace NordeNex
             { // When object is outside screen on the left
                 if (horizontalWrapAround)
                 {
-                    // Wrapping places the object just inside the opposite edge; placing it exactly
-                    // on maxX would trigger the right-edge branch next frame and bounce it back.
-                    x = maxX - myRenderer.bounds.extents.x;
+                    // Wrapping places the object just inside the opposite edge's threshold; placing
+                    // it on the threshold would trigger the right-edge branch next frame and bounce
+                    // it back.
+                    x = maxX - myRenderer.bounds.extents.x - wrapInset;
                 }
                 else
                 {
@@ -78,7 +82,7 @@ namespace NordeNex
             { // When object is outside screen on the right
                 if (horizontalWrapAround)
                 {
-                    x = minX + myRenderer.bounds.extents.x;
+                    x = minX + myRenderer.bounds.extents.x + wrapInset;
                 }
                 else
                 {
@@ -92,7 +96,7 @@ namespace NordeNex
             { // When object is outside screen on the bottom
                 if (verticalWrapAround)
                 {
-                    y = maxY - myRenderer.bounds.extents.y;
+                    y = maxY - myRenderer.bounds.extents.y - wrapInset;
                 }
                 else
                 {
@@ -105,7 +109,7 @@ namespace NordeNex
             { // When object is outside screen on the top
                 if (verticalWrapAround)
                 {
-                    y = minY + myRenderer.bounds.extents.y;
+                    y = minY + myRenderer.bounds.extents.y + wrapInset;
                 }
                 else
                 {

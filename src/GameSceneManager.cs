@@ -275,6 +275,7 @@ namespace NordeNex
             {
                 optionsMenuCanvasGroup.Hide();
                 optionsMenuNavigation.TurnOff();
+                dismissLeaderboardToStartScreen = false;
                 LeaderboardManager.Instance.TurnOn(false, 0);
             }
             else if (selectedIndex == 6 || selectedIndex == -1)

@@ -194,6 +194,8 @@ namespace NordeNex
             // Kick off a coroutine to check for win condition because not all win conditions are based on events
             if (levelConfig.winCondition == WinCondition.SurviveTime)
             {
+                // The time to survive counts from this level's start, also for a later endless round.
+                curGame.playTimeStopwatch.Restart();
                 IEnumerator xCoroutine = CheckForSurviveTimeWin(curGame.gameId);
                 gameManager.StartCoroutine(xCoroutine);
             }

@@ -30,10 +30,14 @@ namespace NordeNex
         {
             // build strings dictionary
             stringsDict = new Dictionary<string, LocalizedString>(System.StringComparer.OrdinalIgnoreCase);
-            // Items with no stringId get a null id, and adding one would throw here.
+            // Items with no stringId get a null id; they can't be looked up, so they are left out.
             IList<LocalizedString> strings = ParseStrings();
             foreach (LocalizedString str in strings)
             {
+                if (str.stringId == null)
+                {
+                    continue;
+                }
                 if (stringsDict.ContainsKey(str.stringId))
                 {
                     Debug.LogError("LanguageProfile \"{0}\" has multiple strings with the same id: \"{1}\"", this.name, str.stringId);

@@ -311,6 +311,8 @@ namespace NordeNex
 
             // Save to disk
             byte[] bytes = screenshot.EncodeToPNG();
+            // The texture is needed only for this frame's bytes, so it is released here.
+            Destroy(screenshot);
 
             File.WriteAllBytes(filename, bytes);
             Debug.Log(loggingEnabled, "Taking screenshot \"{0}\"", filename);

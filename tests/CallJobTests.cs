@@ -160,6 +160,11 @@ public class CallJobTests : GameTest
     {
         var s = Build(configure: c => c.testConfig.endlessModeStartLevel = 1);
         StartEndless();
+        Player.GetComponent<BoundToScreenBehavior>().horizontalWrapAround = true;
+        Player.transform.position = new Vector3(-9.9f, 0, 0);   // past the left edge: wrapped right, and it stays
+        Host.Frame();
+        Host.Frame();
+        Assert.True(Player.transform.position.x > 8);
         var owl = All<SightTriggerBehavior>().Single();
         Player.transform.position = new Vector3(0, -4, 0);
         Host.Frame();

@@ -88,6 +88,18 @@ public class RuleTests : GameTest
         int count = s.sfxSource.oneShotCount;
         Run(0.5f);
         Assert.Equal(count, s.sfxSource.oneShotCount);
+
+        Host.Reset();                                     // a later endless round counts from its own start
+        s = Build();
+        s.endlessLevels[1].winCondition = WinCondition.SurviveTime;
+        s.endlessLevels[1].timeToSurvive = 0.4f;
+        StartEndless();
+        System.Threading.Thread.Sleep(450);
+        Game.score = Game.levelConfig.numPointsToWin - 10;
+        GhostOnPlayer(s.ghostPrefab, 0.5f);
+        Assert.True(RunUntil(() => !State.isInEndlessResetTransition, 10));
+        Run(0.1f);
+        Assert.Equal((1, 1), (Game.endlessModeTierIndex, Game.endlessModeAntlerLevel));   // not won at once
     }
 
     [Fact]
@@ -307,6 +319,13 @@ public class RuleTests : GameTest
         Assert.Equal(string.Empty, s.localizationManager.GetString("noSuchString"));
         Assert.Null(s.localizationManager.GetFont("noSuchFont"));
         Assert.NotNull(s.localizationManager.GetFont("MAIN"));
+
+        var profile = ScriptableObject.CreateInstance<LanguageProfileSO>();   // an item with no id is left out
+        profile.stringsFile = new TextAsset("<strings><item><english>Lost</english></item><item><stringId>kept</stringId><english>Kept</english></item></strings>");
+        profile.columnName = "english";
+        profile.fonts = new LocalizedFont[0];
+        profile.BuildAndVerifyContent();
+        Assert.Equal("Kept", profile.stringsDict["kept"].text);
     }
 
     [Fact]
