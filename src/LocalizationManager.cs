@@ -53,7 +53,7 @@ namespace NordeNex
 
                 if (language.profile == null)
                 {
-                    Debug.LogError("LocationManager: Language doesn't have a language profile associated with it");
+                    Debug.LogError("LocalizationManager: Language doesn't have a language profile associated with it");
                     continue;
                 }
 

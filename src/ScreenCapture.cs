@@ -244,9 +244,9 @@ namespace NordeNex
             // would then throw.
             Texture2D texture2D = LoadTexture(snapshotFramePath);
             // Full-image rect with the pivot at the bottom-left corner.
-            Rect marioCompositeSpriteRect = new Rect(0, 0, texture2D.width, texture2D.height);
-            Vector2 marioCompositeSpritePivot = new Vector2(0, 0);
-            Sprite realtimeSprite = Sprite.Create(texture2D, marioCompositeSpriteRect, marioCompositeSpritePivot, pixelsPerUnit);
+            Rect spriteRect = new Rect(0, 0, texture2D.width, texture2D.height);
+            Vector2 spritePivot = new Vector2(0, 0);
+            Sprite realtimeSprite = Sprite.Create(texture2D, spriteRect, spritePivot, pixelsPerUnit);
             return realtimeSprite;
         }        
 

@@ -20,9 +20,9 @@ namespace NordeNex
         {
             // Repeat wraps into [0,1); e.g. time 12 at speed 0.1 gives 0.2. Each speed is named
             // after the axis whose offset it drives.
-            float newYOffset = Mathf.Repeat(Time.time * scrollSpeed.x, 1);
-            float newXOffset = Mathf.Repeat(Time.time * scrollSpeed.y, 1);
-            Vector2 newOffset = new Vector2(newYOffset, newXOffset);
+            float newXOffset = Mathf.Repeat(Time.time * scrollSpeed.x, 1);
+            float newYOffset = Mathf.Repeat(Time.time * scrollSpeed.y, 1);
+            Vector2 newOffset = new Vector2(newXOffset, newYOffset);
             SetOffset(newOffset);
         }
 

@@ -61,22 +61,22 @@ namespace NordeNex
             {
                 // Handle the time based scale
                 var deltaPct = Time.deltaTime * speed;
-                var newSpeed = _transform.localScale;
-                newSpeed.x = Util.MoveToward(newSpeed.x, deltaPct, targetScale.x);
-                newSpeed.y = Util.MoveToward(newSpeed.y, deltaPct, targetScale.y);
-                newSpeed.z = Util.MoveToward(newSpeed.z, deltaPct, targetScale.z);
-                _transform.localScale = newSpeed;
+                var newScale = _transform.localScale;
+                newScale.x = Util.MoveToward(newScale.x, deltaPct, targetScale.x);
+                newScale.y = Util.MoveToward(newScale.y, deltaPct, targetScale.y);
+                newScale.z = Util.MoveToward(newScale.z, deltaPct, targetScale.z);
+                _transform.localScale = newScale;
 
             }
             else if (scaleType == SmoothScaleType.Duration)
             {
                 // Handle the time based scale
                 var deltaSpeed = Time.deltaTime * durationSpeed;
-                var newSpeed = _transform.localScale;
-                newSpeed.x = Util.MoveToward(newSpeed.x, deltaSpeed.x, targetScale.x);
-                newSpeed.y = Util.MoveToward(newSpeed.y, deltaSpeed.y, targetScale.y);
-                newSpeed.z = Util.MoveToward(newSpeed.z, deltaSpeed.z, targetScale.z);
-                _transform.localScale = newSpeed;
+                var newScale = _transform.localScale;
+                newScale.x = Util.MoveToward(newScale.x, deltaSpeed.x, targetScale.x);
+                newScale.y = Util.MoveToward(newScale.y, deltaSpeed.y, targetScale.y);
+                newScale.z = Util.MoveToward(newScale.z, deltaSpeed.z, targetScale.z);
+                _transform.localScale = newScale;
             }
         }
 

@@ -208,8 +208,8 @@ namespace NordeNex  {
       {
         var progressRatio = GhostGameManager.Instance.GetPlayerFullSizeRatio();
         // Capped at 100; for example, a ratio of 0.426 shows 43.
-        int percentRemaining = Mathf.Min(100, Mathf.RoundToInt(progressRatio * 100));
-        progressTowardsWinning.text = string.Format( LocalizationManager.Instance.GetString(LocalizationIds.winProgressReachSize), percentRemaining);
+        int percentGrown = Mathf.Min(100, Mathf.RoundToInt(progressRatio * 100));
+        progressTowardsWinning.text = string.Format( LocalizationManager.Instance.GetString(LocalizationIds.winProgressReachSize), percentGrown);
       }
     }
 
