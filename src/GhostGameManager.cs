@@ -89,7 +89,7 @@ namespace NordeNex
             // tolerate 0.
             if (curGame == null || curGame.player == null)
             {
-                Debug.LogWarning($"Asking for size when game isn't ready");
+                Debug.LogWarning("Asking for size when game isn't ready");
                 return 0;
             }
             return gameRunningHandler.GetHeightRatio(curGame.player, fullSizeComparison.gameObject, false);

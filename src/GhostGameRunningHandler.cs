@@ -300,7 +300,7 @@ namespace NordeNex
 
             // In SurviveTime levels winning depends on time, not on eating, so eating never checks
             // for a win there.
-            if (curGame.levelConfig.winCondition != NordeNex.WinCondition.SurviveTime)
+            if (curGame.levelConfig.winCondition != WinCondition.SurviveTime)
             {
                 gameStartStopHandler.CheckForGameWon();
             }

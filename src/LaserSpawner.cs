@@ -130,8 +130,8 @@ namespace NordeNex {
             
             // Update the enemy faces if they've been eaten
             foreach (LaserOptionConfig curOption in curInfo) {
-                bool end1Active = curOption.endGhost1 != null && !(curOption.endGhost1).gameObject.GetSafeComponent<EnemyBaseBehavior>().isKilled;
-                bool end2Active = curOption.endGhost2 != null && !(curOption.endGhost2).gameObject.GetSafeComponent<EnemyBaseBehavior>().isKilled;
+                bool end1Active = curOption.endGhost1 != null && !curOption.endGhost1.gameObject.GetSafeComponent<EnemyBaseBehavior>().isKilled;
+                bool end2Active = curOption.endGhost2 != null && !curOption.endGhost2.gameObject.GetSafeComponent<EnemyBaseBehavior>().isKilled;
                 
                 if (end1Active) {
                     numLasersStillActive++;
@@ -175,7 +175,7 @@ namespace NordeNex {
         /// </summary>
         private IEnumerator RunningCoroutine() {
             while (true) {
-                float timeTillLaser = (Random.Range(levelConfig.laserGhostSpawnFrequency.x, levelConfig.laserGhostSpawnFrequency.y));
+                float timeTillLaser = Random.Range(levelConfig.laserGhostSpawnFrequency.x, levelConfig.laserGhostSpawnFrequency.y);
 
                 yield return new WaitForSeconds(timeTillLaser);
                 // The wait still happens under the test switch, so timing stays the same while the
@@ -425,7 +425,7 @@ namespace NordeNex {
                 float duration = -1f;
                 if (option.endGhost1 != null) {
                     option.endGhost1.StopDangerSound();
-                    var movement = (option.endGhost1).gameObject.GetSafeComponent<MoveTo>();
+                    var movement = option.endGhost1.gameObject.GetSafeComponent<MoveTo>();
                     movement.SetDestination(option.end1StartPos);
                     if (duration < 0) {
                         duration = movement.moveDuration;
@@ -433,7 +433,7 @@ namespace NordeNex {
                 }
                 if (option.endGhost2 != null) {
                     option.endGhost2.StopDangerSound();
-                    var movement = (option.endGhost2).gameObject.GetSafeComponent<MoveTo>();
+                    var movement = option.endGhost2.gameObject.GetSafeComponent<MoveTo>();
                     movement.SetDestination(option.end2StartPos);
                     if (duration < 0) {
                         duration = movement.moveDuration;

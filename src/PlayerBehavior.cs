@@ -225,10 +225,10 @@ namespace NordeNex
         public void KillPlayer()
         {
             // Get position before destroy
-            Vector3 destroyPos = base.gameObject.transform.localPosition;
+            Vector3 destroyPos = gameObject.transform.localPosition;
 
             // Destroy
-            Destroy(base.gameObject);
+            Destroy(gameObject);
 
             // Player death particle
             GameObject blowUpInstance = GameObject.Instantiate(this.deathParticleSystemPrefab, destroyPos, Quaternion.identity);

@@ -140,7 +140,7 @@ namespace NordeNex
             if (Config.testConfigEnabled && showSpeedDebugUI)
             {
                 GUI.Label(new Rect(leftGuiOffset, topGuiOffset, 200, 100), $"Speed: {this.speed:0.00}, Drag: {this.myRigidbody.drag:0.00}");
-                GUI.Label(new Rect(leftGuiOffset, topGuiOffset + 25, 200, 100), $"Toggle: {"Q"}\nSpeed Down: {"1"}, Speed Up: {"2"}\nDrag Down: {"3"}, Drag Up: {"4"}");
+                GUI.Label(new Rect(leftGuiOffset, topGuiOffset + 25, 200, 100), "Toggle: Q\nSpeed Down: 1, Speed Up: 2\nDrag Down: 3, Drag Up: 4");
             }
         }
 

@@ -73,7 +73,7 @@ namespace NordeNex
             while (true)
             {
                 // Float Random.Range includes both ends of the configured range.
-                float waitTime = (float)Random.Range(levelConfig.shieldGhostSpawnFrequency.x, levelConfig.shieldGhostSpawnFrequency.y);
+                float waitTime = Random.Range(levelConfig.shieldGhostSpawnFrequency.x, levelConfig.shieldGhostSpawnFrequency.y);
                 Debug.Log(enableLogging, "ShieldGhostSpawner: Waiting {0} seconds to spawn", waitTime);
                 yield return new WaitForSeconds(waitTime);
 

@@ -166,7 +166,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                value = PlayerPrefs.GetString(key).ToString();
+                value = PlayerPrefs.GetString(key);
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -174,8 +174,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                var f = PlayerPrefs.GetFloat(key);
-                value = f.ToString();
+                value = PlayerPrefs.GetFloat(key).ToString();
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -191,8 +190,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                var f = PlayerPrefs.GetInt(key);
-                value = f.ToString();
+                value = PlayerPrefs.GetInt(key).ToString();
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -200,8 +198,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                var f = PlayerPrefs.GetInt(key);
-                value = f.ToString();
+                value = PlayerPrefs.GetInt(key).ToString();
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -209,8 +206,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                var f = PlayerPrefs.GetInt(key);
-                value = f.ToString();
+                value = PlayerPrefs.GetInt(key).ToString();
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -226,7 +222,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                value = PlayerPrefs.GetString(key).ToString();
+                value = PlayerPrefs.GetString(key);
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
@@ -234,7 +230,7 @@ namespace NordeNex
             value = "<not set>";
             if (PlayerPrefs.HasKey(key))
             {
-                value = PlayerPrefs.GetString(key).ToString();
+                value = PlayerPrefs.GetString(key);
             }
             s += string.Format("{0}: \"{1}\"\n", key, value);
 
