@@ -250,9 +250,9 @@ namespace NordeNex
 
                 if (entry != null && entry.hasValue)
                 {
-                    // Caps the shown name at 10 characters no matter what was stored; a saved name
-                    // can be longer.
-                    names += entry.name.Substring(0, Mathf.Min(10, entry.name.Length));
+                    // Caps the shown name at maxNameLength characters no matter what was stored; a
+                    // saved name can be longer.
+                    names += entry.name.Substring(0, Mathf.Min(maxNameLength, entry.name.Length));
                     scores += StringHelper.AddCommas(entry.score);
                 }
             }
