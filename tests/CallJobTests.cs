@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 19-25: localization, input, and the parts called through their public API.</summary>
+/// <summary>Localization, input, and the parts called through their public API.</summary>
 public class CallJobTests : GameTest
 {
     [Fact]
-    public void Job19_TextsAndFontsComeFromTheForcedLanguage()
+    public void TextsAndFontsComeFromTheForcedLanguage()
     {
         var s = Build(configure: c => c.testConfig.forceLanguageCode = "ES");
         Run(1);
@@ -24,7 +24,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job20_InputReadsTheKeyTableAxisButtonsAndRewired()
+    public void InputReadsTheKeyTableAxisButtonsAndRewired()
     {
         var s = Build();
         OpenOptions();
@@ -55,7 +55,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job21_ScreenCaptureWritesNumberedFoldersAndReadsThemBack()
+    public void ScreenCaptureWritesNumberedFoldersAndReadsThemBack()
     {
         var s = Build();
         var capture = s.screenCapture;
@@ -91,7 +91,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job22_GameEventsCallEnabledListenersOnce()
+    public void GameEventsCallEnabledListenersOnce()
     {
         var s = Build();
         int calls = 0;
@@ -109,7 +109,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job23_SceneComponentsOnTheStartScreen()
+    public void SceneComponentsOnTheStartScreen()
     {
         var s = Build();
         var labels = s.startMenu.options.Select(o => o.GetComponent<Text>()).ToArray();
@@ -156,7 +156,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job23_SceneComponentsAroundThePlayer()
+    public void SceneComponentsAroundThePlayer()
     {
         var s = Build(configure: c => c.testConfig.endlessModeStartLevel = 1);
         StartEndless();
@@ -211,7 +211,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job24_TelemetryLogsWithItsCategoryAndToAFileWhenAsked()
+    public void TelemetryLogsWithItsCategoryAndToAFileWhenAsked()
     {
         var output = new StringWriter();
         var old = Console.Out;
@@ -239,7 +239,7 @@ public class CallJobTests : GameTest
     }
 
     [Fact]
-    public void Job25_PublicCalls()
+    public void PublicCalls()
     {
         var s = Build();
         Assert.Contains("music-volume: \"<not set>\"", StorageManager.DebugString());

@@ -3,11 +3,11 @@ using NordeNex;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7-18: the game itself, driven with keys.</summary>
+/// <summary>The game itself, driven with keys.</summary>
 public class GameJobTests : GameTest
 {
     [Fact]
-    public void Job07_EndlessGameMovesEatsAndEndsOnTheLeaderboard()
+    public void EndlessGameMovesEatsAndEndsOnTheLeaderboard()
     {
         var s = Build();
         StartEndless();
@@ -54,7 +54,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job08_WinningAnEndlessRoundGrowsAPieceAndPlaysTheNextTier()
+    public void WinningAnEndlessRoundGrowsAPieceAndPlaysTheNextTier()
     {
         var s = Build();
         StartEndless();
@@ -101,7 +101,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job09_NewRecordTakesANameAndSavesTheRankings()
+    public void NewRecordTakesANameAndSavesTheRankings()
     {
         Leaderboard(("ANN", 900), ("BEN", 500), ("CY", 100));
         PlayerPrefs.SetString("last-new-record-name", "BOB");
@@ -143,7 +143,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job10_PauseStopsTimeAndResumeOrQuitLeavesIt()
+    public void PauseStopsTimeAndResumeOrQuitLeavesIt()
     {
         var s = Build();
         StartEndless();
@@ -174,7 +174,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job11_WorldMapWalksSavesAndReturns()
+    public void WorldMapWalksSavesAndReturns()
     {
         PlayerPrefs.SetString("levels-completed", "1-1");
         var s = Build();
@@ -213,7 +213,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job12_CampaignLevelShowsItsGoalAndAWinMarksItComplete()
+    public void CampaignLevelShowsItsGoalAndAWinMarksItComplete()
     {
         var s = Build();
         Run(1);
@@ -257,7 +257,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job13_ShieldGhostSlidesInIdlesLeavesAndShieldsOneHit()
+    public void ShieldGhostSlidesInIdlesLeavesAndShieldsOneHit()
     {
         var s = Build();
         StartEndless();
@@ -310,7 +310,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job14_LaserGhostsWarnFireAndStopWhenAnEndIsEaten()
+    public void LaserGhostsWarnFireAndStopWhenAnEndIsEaten()
     {
         var s = LaserLevel();
         StartEndless();
@@ -345,7 +345,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job15_SuperchargeFillsBoostsAndEnds()
+    public void SuperchargeFillsBoostsAndEnds()
     {
         var s = Build(configure: c => c.testConfig.endlessModeStartLevel = 1);
         s.endlessLevels[1].windEnabled = false;
@@ -374,7 +374,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job16_WeatherPushesRainsAndTurnsTheGhosts()
+    public void WeatherPushesRainsAndTurnsTheGhosts()
     {
         var s = Build(configure: c => c.testConfig.endlessModeStartLevel = 1);
         StartEndless();
@@ -409,7 +409,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job17_DarknessFadesInAndGhostsDrawInsideTheMask()
+    public void DarknessFadesInAndGhostsDrawInsideTheMask()
     {
         var s = LaserLevel(dark: true);
         StartEndless();
@@ -431,7 +431,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void Job18_BossFiresShrinkingShotsInBurstsAndAShatterBugExplodes()
+    public void BossFiresShrinkingShotsInBurstsAndAShatterBugExplodes()
     {
         var s = Build();
         Run(1);

@@ -3,11 +3,11 @@ using NordeNex;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1-6: boot, start menu, options, credits and How to play, delete data, leaderboard view.</summary>
+/// <summary>Boot, start menu, options, credits and How to play, delete data, leaderboard view.</summary>
 public class MenuJobTests : GameTest
 {
     [Fact]
-    public void Job01_BootAppliesStoredSettingsAndPlaysTheSplash()
+    public void BootAppliesStoredSettingsAndPlaysTheSplash()
     {
         PlayerPrefs.SetFloat("music-volume", 0.5f);
         PlayerPrefs.SetFloat("brightness", 0.25f);
@@ -32,7 +32,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void Job02_StartMenuMovesTheCursorAndQuitEndsTheProgram()
+    public void StartMenuMovesTheCursorAndQuitEndsTheProgram()
     {
         var s = Build();
         Run(1);
@@ -52,7 +52,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void Job03_OptionSlidersStoreAndApplyTheirValues()
+    public void OptionSlidersStoreAndApplyTheirValues()
     {
         var s = Build();
         OpenOptions();
@@ -93,7 +93,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void Job04_CreditsAndHowToPlayOpenAndGoBack()
+    public void CreditsAndHowToPlayOpenAndGoBack()
     {
         var s = Build();
         OpenOptions();
@@ -127,7 +127,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void Job05_DeleteDataBackKeepsAndDeleteClears()
+    public void DeleteDataBackKeepsAndDeleteClears()
     {
         PlayerPrefs.SetFloat("music-volume", 0.2f);
         Leaderboard(("ANN", 900));
@@ -157,7 +157,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void Job06_LeaderboardShowsTenEntriesWithCommasAndGoesBack()
+    public void LeaderboardShowsTenEntriesWithCommasAndGoesBack()
     {
         Leaderboard(Enumerable.Range(0, 10).Select(i => ("P" + i, 1234567 - i * 1000)).ToArray());
         var s = Build();
